@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Windows.Forms;
+using System.Security.Cryptography.X509Certificates;
+using Newtonsoft.Json;
+
+namespace ComWriter
+{
+    public class RusStandart
+    {
+        static HttpWebRequest httpWebRequest;
+
+        private static string GetSourceId()
+        {
+            Random rnd = new Random();
+            string number = string.Empty;
+
+            while (number.Length != 12)
+            {
+                number += rnd.Next(0, 9).ToString();
+            }
+
+            return number;
+        }
+
+        public static string getQrCode(string sberLogin, string value, string sberMerchantId, string sberAccount)
+        {
+            string certLogin = Path.GetDirectoryName(Application.ExecutablePath) + @"\" + "rusCert.pfx";
+
+            X509Certificate2 certificate = new X509Certificate2(certLogin, "CERT_PASSWORD_PLACEHOLDER");
+
+            System.Net.ServicePointManager.Expect100Continue = true;
+            System.Net.ServicePointManager.ServerCertificateValidationCallback +=
+                    new System.Net.Security.RemoteCertificateValidationCallback(
+                        delegate (Object sender, System.Security.Cryptography.X509Certificates.X509Certificate certific, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+                        {
+                            return true;
+                        }
+                    );
+
+            //Задаем протокол запроса
+            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+
+            //Создаем http запрос по заданному адресу
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create("https://203.0.113.15:7601/eis-app/eis-rs/businessPaymentService/getQrCode");
+
+            httpWebRequest.ClientCertificates.Add(certificate);
+
+            httpWebRequest.ContentType = "application/json";
+
+            httpWebRequest.Method = "POST";
+
+            httpWebRequest.Headers.Add("x-User-login", sberLogin);
+
+            httpWebRequest.Host = "203.0.113.15:7601";
+
+            value = value.Replace(".", ",");
+
+            value = (Convert.ToDouble(value) * 100).ToString();
+
+            using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+            {
+                string jsonParam = JsonConvert.SerializeObject(new getQrCode
+                {
+                    sourceId = RusStandart.GetSourceId(),
+                    terminalId = "111111111111",
+                    merchantId = sberMerchantId,
+                    account = sberAccount,
+                    templateVersion = "01",
+                    qrcType = "02",
+                    qrcExpire = "3",
+                    amount = value,
+                    currency = "RUB"
+                });
+
+                streamWriter.Write(jsonParam);
+            }
+
+
+            HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
+
+            using (StreamReader streamReader = new StreamReader(response.GetResponseStream()))
+            {
+                string result = streamReader.ReadToEnd();
+
+                dynamic jsonResult = JsonConvert.DeserializeObject(result);
+
+                return jsonResult.code == 0 ? jsonResult.data.payload + " " + jsonResult.data.qrcId + " " + jsonResult.operationId + " " + jsonResult.sourceId : "";
+            }
+        }
+
+        public static string getQrdStatus(string sberLogin, string operationid, string qrcid, string sourceid)
+        {
+            
+            string certLogin = Path.GetDirectoryName(Application.ExecutablePath) + @"\" + "rusCert.pfx";
+            X509Certificate2 certificate = new X509Certificate2(certLogin, "CERT_PASSWORD_PLACEHOLDER");
+            System.Net.ServicePointManager.Expect100Continue = true;
+            System.Net.ServicePointManager.ServerCertificateValidationCallback +=
+                    new System.Net.Security.RemoteCertificateValidationCallback(
+                        delegate (Object sender, System.Security.Cryptography.X509Certificates.X509Certificate certific, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+                        {
+                            return true;
+                        }
+                    );
+            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create("https://203.0.113.15:7601/eis-app/eis-rs/businessPaymentService/getQrdStatus");
+            httpWebRequest.ClientCertificates.Add(certificate);
+            httpWebRequest.ContentType = "application/json";
+            httpWebRequest.Method = "POST";
+            httpWebRequest.Headers.Add("x-User-login", sberLogin);
+            httpWebRequest.Host = "203.0.113.15:7601";
+
+            using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+            {
+                string jsonParam = JsonConvert.SerializeObject(new getQrdStatus
+                {
+                    sourceId = sourceid,
+                    operationId = operationid,
+                    qrcId = qrcid
+                });
+                streamWriter.Write(jsonParam);
+            }
+            HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
+            using (StreamReader streamReader = new StreamReader(response.GetResponseStream()))
+            {
+                string result = streamReader.ReadToEnd();
+                dynamic jsonResult = JsonConvert.DeserializeObject(result);
+                return jsonResult.code == 0 ? jsonResult.data.status : "";
+            }
+        }
+
+    }
+}
