@@ -109,4 +109,44 @@ namespace ComWriter
         public register_raif() { ; }
 
     }
+    /// <summary>
+    /// Token request body for Sberbank's client-credentials grant.
+    /// </summary>
+    public class oauth
+    {
+        public string grant_type { get; set; }
+        public string scope { get; set; }
+
+        public oauth() { ; }
+    }
+    /// <summary>
+    /// Sberbank QR order body. order_sum is in kopecks as a string.
+    /// </summary>
+    public class CreateOrderQrRq
+    {
+        public string rq_uid { get; set; }
+        public string rq_tm { get; set; }
+        public string member_id { get; set; }
+        public string order_number { get; set; }
+        public string order_create_date { get; set; }
+        public string id_qr { get; set; }
+        public string order_sum { get; set; }
+        public string currency { get; set; }
+        public string description { get; set; }
+
+        public CreateOrderQrRq() { ; }
+    }
+    /// <summary>
+    /// Sberbank order status query, identified by order_id.
+    /// </summary>
+    public class OrderStatusRequestQr
+    {
+        public string rq_uid { get; set; }
+        public string rq_tm { get; set; }
+        public string order_id { get; set; }
+        public string tid { get; set; }
+        public string partner_order_number { get; set; }
+
+        public OrderStatusRequestQr() { ; }
+    }
 }
