@@ -4,6 +4,7 @@ using System.Net;
 using System.Windows.Forms;
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
+using System.Configuration;
 
 namespace ComWriter
 {
@@ -43,7 +44,7 @@ namespace ComWriter
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
 
             //Создаем http запрос по заданному адресу
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create("https://203.0.113.15:7601/eis-app/eis-rs/businessPaymentService/getQrCode");
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["rusUrl"] + "/eis-app/eis-rs/businessPaymentService/getQrCode");
 
             httpWebRequest.ClientCertificates.Add(certificate);
 
@@ -53,7 +54,7 @@ namespace ComWriter
 
             httpWebRequest.Headers.Add("x-User-login", sberLogin);
 
-            httpWebRequest.Host = "203.0.113.15:7601";
+            httpWebRequest.Host = new Uri(ConfigurationManager.AppSettings["rusUrl"]).Authority;
 
             value = value.Replace(".", ",");
 
@@ -104,12 +105,12 @@ namespace ComWriter
                         }
                     );
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create("https://203.0.113.15:7601/eis-app/eis-rs/businessPaymentService/getQrdStatus");
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["rusUrl"] + "/eis-app/eis-rs/businessPaymentService/getQrdStatus");
             httpWebRequest.ClientCertificates.Add(certificate);
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.Method = "POST";
             httpWebRequest.Headers.Add("x-User-login", sberLogin);
-            httpWebRequest.Host = "203.0.113.15:7601";
+            httpWebRequest.Host = new Uri(ConfigurationManager.AppSettings["rusUrl"]).Authority;
 
             using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
             {

@@ -6,6 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using System;
 using System.Windows.Forms;
+using System.Configuration;
 
 namespace ComWriter
 {
@@ -57,7 +58,7 @@ namespace ComWriter
             ServicePointManager.ServerCertificateValidationCallback += (sender, certific, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             string rqUID = "25Ec70328e2CE4DF39e828E1dF48EFa0";
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://api.sberbank.ru:8443/prod/tokens/v2/oauth");
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["sberOauthUrl"] + "/prod/tokens/v2/oauth");
             request.ClientCertificates.Add(cert1);
 
             string token = "Basic " + getBase64(clientId + ":" + clientSecret);
@@ -88,11 +89,10 @@ namespace ComWriter
                 MessageBox.Show(resultString);
                 dynamic js = JsonConvert.DeserializeObject(resultString);
 
-                // On success the result is the form URL and order id joined by one space. An empty
-                // string means failure.
-                if (js.Success == true)
+                // On success the result is the reply's access token. An empty string means failure.
+                if (js.access_token != null)
                 {
-                    return js.Data.order_form_url + " " + js.Data.order_id;
+                    return js.access_token;
                 }
 
                 MessageBox.Show(resultString);
@@ -107,8 +107,8 @@ namespace ComWriter
         public static string OrderCreateQr(string clientId, string clientSecret, string value)
         {
             var RqUID = GetRqUID();
-            HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create("https://api.sberbank.ru/qr/order.create");
-            var obj2 = "21342923";
+            HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["sberUrl"] + "/qr/order.create");
+            var obj2 = oauth(clientId, clientSecret);
             httpRequest.Headers.Add("Authorization", "Bearer " + obj2);
             httpRequest.Headers.Add("RqUID", RqUID);
             httpRequest.ContentType = "application/x-www-form-urlencoded";
@@ -158,8 +158,8 @@ namespace ComWriter
         public static string OrderStatusRequestQr(string clientId, string clientSecret, string orderid)
         {
             var RqUID = GetRqUID();
-            HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create("https://api.sberbank.ru/qr/order.status");
-            var token = "";
+            HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["sberUrl"] + "/qr/order.status");
+            var token = oauth(clientId, clientSecret);
             httpRequest.Headers.Add("Authorization", "Bearer " + token);
             httpRequest.Headers.Add("RqUID", RqUID);
             httpRequest.ContentType = "application/x-www-form-urlencoded";
