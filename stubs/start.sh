@@ -10,6 +10,6 @@ gcc -shared -fPIC -o stubs/display/modemlines.so stubs/display/modemlines.c -ldl
 bash stubs/certs.sh src/bin/Debug/net48 .
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 mono stubs/Bank/bin/Debug/net48/BankStub.exe http://127.0.0.1:8090/ TestPassword &
-socat -x pty,link=COM5,raw,echo=0 pty,link=display,raw,echo=0 &
+socat -v -x pty,link=COM5,raw,echo=0 pty,link=display,raw,echo=0 &
 sleep 1
 LANG=ru_RU.UTF-8 MONO_IOMAP=all LD_PRELOAD=$PWD/stubs/display/modemlines.so mono src/bin/Debug/net48/ComWriter.exe

@@ -67,7 +67,7 @@ namespace BankStub
             string[] path = route.Split('/');
             string amount = (string)(body["Amount"] ?? body["amount"] ?? body["order_sum"]);
             if (amount != null && !(double.Parse(amount.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > 0))
-                return new { Success = false, code = 1, message = "Сумма должна быть больше нуля" };
+                return new { Success = false, code = "ERROR", message = "Сумма должна быть больше нуля" };
             if (route.StartsWith("POST /v2/") && (string)body["Token"] != TinkoffToken(body))
                 return new { Success = false, ErrorCode = "204", Message = "Неверный токен" };
             if ((route.StartsWith("POST /qr/order.")) && !sberTokens.Contains((authorization ?? "").Replace("Bearer ", "")))
