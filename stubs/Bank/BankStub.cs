@@ -54,10 +54,14 @@ namespace BankStub
                     catch (UnauthorizedAccessException) { code = 401; reply = new { message = "unknown token" }; }
                     catch (Exception e) { code = 404; reply = new { message = e.Message }; }
                     byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply));
-                    context.Response.StatusCode = code;
-                    context.Response.ContentType = "application/json";
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    context.Response.Close();
+                    try
+                    {
+                        context.Response.StatusCode = code;
+                        context.Response.ContentType = "application/json";
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                    catch (ObjectDisposedException) { } // Mono has already answered 411 to a POST without a length
                 }
             }) { IsBackground = true }.Start();
         }
