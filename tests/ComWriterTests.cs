@@ -244,25 +244,16 @@ namespace ComWriter.Tests
             Assert.Contains("\"order_id\":\"" + orderId + "\",\"order_state\":\"PAID\"", reply);
         }
 
-        [Fact]
-        public void EmptyAmountSendsNothing()
-        {
-            Assert.Equal(new[] { "Введите сумму." }, Click("buttonQR", "Тинькофф", ""));
-
-            Thread.Sleep(300);
-            Assert.Empty(form.dtTransaction.Rows);
-            Assert.Empty(Stands.Received);
-        }
-
         [Theory]
-        [InlineData("Тинькофф")]
-        [InlineData("Райффайзен")]
-        [InlineData("ГазПромБанк")]
-        [InlineData("Сбербанк")]
-        [InlineData("Русский Стандарт")]
-        public void RefusedAnswerAddsNoRow(string bank)
+        [InlineData("Тинькофф", "", "Введите сумму.")]
+        [InlineData("Тинькофф", "0", "Банк не выдал QR-код.")]
+        [InlineData("Райффайзен", "0", "Банк не выдал QR-код.")]
+        [InlineData("ГазПромБанк", "0", "Банк не выдал QR-код.")]
+        [InlineData("Сбербанк", "0", "Банк не выдал QR-код.")]
+        [InlineData("Русский Стандарт", "0", "Банк не выдал QR-код.")]
+        public void EmptyAmountOrRefusedAnswerAddsNoRowAndSendsNothing(string bank, string amount, string message)
         {
-            Assert.Equal("Банк не выдал QR-код.", Click("buttonQR", bank, "0").Last());
+            Assert.Equal(message, Click("buttonQR", bank, amount).Last());
 
             Thread.Sleep(300);
             Assert.Empty(form.dtTransaction.Rows);
