@@ -57,16 +57,19 @@ namespace ComWriter
             }
         }
         /// <summary>
-        /// Exceptions, including the 200 ms read timeout, are swallowed, and the count of bytes
-        /// read is discarded, so the buffer may be only partly filled.
+        /// Returns the count of bytes read, which may be fewer than the buffer holds, or 0 when
+        /// nothing came within the 200 ms read timeout or the port failed.
         /// </summary>
-        public void Read(byte[] bytes)
+        public int Read(byte[] bytes)
         {
             try
             {
-                sp.Read(bytes, 0, bytes.Length);
+                return sp.Read(bytes, 0, bytes.Length);
             }
-            catch { }
+            catch
+            {
+                return 0;
+            }
         }
     }
 }

@@ -267,7 +267,7 @@ namespace ComWriter.Tests
         }
 
         [Fact]
-        public void ReadFillsTheBufferWithWhatTheDisplaySends()
+        public void ReadReturnsHowManyBytesTheDisplaySent()
         {
             form.Close();
             ComPort port = new ComPort();
@@ -277,12 +277,14 @@ namespace ComWriter.Tests
                 display.Write(new byte[] { 6, 65, 66 }, 0, 3);
             }
             Thread.Sleep(300);
-            byte[] buffer = new byte[3];
+            byte[] buffer = new byte[4];
 
-            port.Read(buffer);
+            int count = port.Read(buffer);
+            int none = port.Read(buffer);
             port.StopComPort();
 
-            Assert.Equal(new byte[] { 6, 65, 66 }, buffer);
+            Assert.Equal(new[] { 3, 0 }, new[] { count, none });
+            Assert.Equal(new byte[] { 6, 65, 66, 0 }, buffer);
         }
 
         [Fact]
