@@ -110,16 +110,6 @@ namespace ComWriter
 
     }
     /// <summary>
-    /// Token request body for Sberbank's client-credentials grant.
-    /// </summary>
-    public class oauth
-    {
-        public string grant_type { get; set; }
-        public string scope { get; set; }
-
-        public oauth() { ; }
-    }
-    /// <summary>
     /// Sberbank QR order body. order_sum is in kopecks as a string.
     /// </summary>
     public class CreateOrderQrRq

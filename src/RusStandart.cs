@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
 using System.Configuration;
+using System.Globalization;
 
 namespace ComWriter
 {
@@ -19,7 +20,7 @@ namespace ComWriter
 
             while (number.Length != 12)
             {
-                number += rnd.Next(0, 9).ToString();
+                number += rnd.Next(0, 10).ToString();
             }
 
             return number;
@@ -29,14 +30,14 @@ namespace ComWriter
         {
             string certLogin = Path.GetDirectoryName(Application.ExecutablePath) + @"\" + "rusCert.pfx";
 
-            X509Certificate2 certificate = new X509Certificate2(certLogin, "CERT_PASSWORD_PLACEHOLDER");
+            X509Certificate2 certificate = new X509Certificate2(certLogin, ConfigurationManager.AppSettings["rusCertPassword"]);
 
             System.Net.ServicePointManager.Expect100Continue = true;
-            System.Net.ServicePointManager.ServerCertificateValidationCallback +=
+            System.Net.ServicePointManager.ServerCertificateValidationCallback =
                     new System.Net.Security.RemoteCertificateValidationCallback(
                         delegate (Object sender, System.Security.Cryptography.X509Certificates.X509Certificate certific, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
                         {
-                            return true;
+                            return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                         }
                     );
 
@@ -56,9 +57,9 @@ namespace ComWriter
 
             httpWebRequest.Host = new Uri(ConfigurationManager.AppSettings["rusUrl"]).Authority;
 
-            value = value.Replace(".", ",");
+            value = value.Replace(",", ".");
 
-            value = (Convert.ToDouble(value) * 100).ToString();
+            value = (Convert.ToDecimal(value, CultureInfo.InvariantCulture) * 100).ToString("0.##", CultureInfo.InvariantCulture);
 
             using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
             {
@@ -95,13 +96,13 @@ namespace ComWriter
         {
             
             string certLogin = Path.GetDirectoryName(Application.ExecutablePath) + @"\" + "rusCert.pfx";
-            X509Certificate2 certificate = new X509Certificate2(certLogin, "CERT_PASSWORD_PLACEHOLDER");
+            X509Certificate2 certificate = new X509Certificate2(certLogin, ConfigurationManager.AppSettings["rusCertPassword"]);
             System.Net.ServicePointManager.Expect100Continue = true;
-            System.Net.ServicePointManager.ServerCertificateValidationCallback +=
+            System.Net.ServicePointManager.ServerCertificateValidationCallback =
                     new System.Net.Security.RemoteCertificateValidationCallback(
                         delegate (Object sender, System.Security.Cryptography.X509Certificates.X509Certificate certific, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
                         {
-                            return true;
+                            return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                         }
                     );
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;

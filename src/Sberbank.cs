@@ -7,6 +7,7 @@ using System.Net.Security;
 using System;
 using System.Windows.Forms;
 using System.Configuration;
+using System.Globalization;
 
 namespace ComWriter
 {
@@ -17,8 +18,7 @@ namespace ComWriter
     public class Sberbank
     {
         /// <summary>
-        /// Builds a 32-character request id from decimal digits. Random.Next's upper bound is
-        /// exclusive, so each digit is 0 through 8.
+        /// Builds a 32-character request id from decimal digits.
         /// </summary>
         private static string GetRqUID()
         {
@@ -26,7 +26,7 @@ namespace ComWriter
             Random rnd = new Random();
             for (int i = 0; i < 32; i++)
             {
-                string curchar = rnd.Next(0, 9).ToString();
+                string curchar = rnd.Next(0, 10).ToString();
                 auid += curchar;
             }
             return auid;
@@ -48,7 +48,7 @@ namespace ComWriter
         public static string oauth(string clientId, string clientSecret)
         {
             string path = @"D:\Sber\sbercert.pfx";
-            X509Certificate2 cert1 = new X509Certificate2(path, "123456");
+            X509Certificate2 cert1 = new X509Certificate2(path, ConfigurationManager.AppSettings["sberCertPassword"]);
 
             // These ServicePointManager settings are process-wide and apply to every later
             // request, not just this one.
@@ -62,7 +62,6 @@ namespace ComWriter
             request.ClientCertificates.Add(cert1);
 
             string token = "Basic " + getBase64(clientId + ":" + clientSecret);
-            MessageBox.Show(token);
             request.Headers.Add("Authorization", token);
             request.Headers.Add("RqUID", rqUID);
             request.ContentType = "application/x-www-form-urlencoded";
@@ -72,8 +71,7 @@ namespace ComWriter
             using (var streamWriter = new StreamWriter(request.GetRequestStream()))
             {
                 string dataString = "";
-                string json = JsonConvert.SerializeObject(new oauth { grant_type = "client_credentials", scope = "https://api.sberbank.ru/qr/order.create" });
-                dataString = json;
+                dataString = "grant_type=client_credentials&scope=" + Uri.EscapeDataString("https://api.sberbank.ru/qr/order.create");
 
                 streamWriter.Write(dataString);
             }
@@ -111,15 +109,15 @@ namespace ComWriter
             var obj2 = oauth(clientId, clientSecret);
             httpRequest.Headers.Add("Authorization", "Bearer " + obj2);
             httpRequest.Headers.Add("RqUID", RqUID);
-            httpRequest.ContentType = "application/x-www-form-urlencoded";
+            httpRequest.ContentType = "application/json";
             httpRequest.Accept = "application/json";
             httpRequest.Method = "POST";
 
             // The same timestamp fills both the request time and the order creation date.
-            var rqTM = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            var rqTM = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
-            value = value.Replace(".", ",");
-            value = (100 * Convert.ToDouble(value)).ToString();
+            value = value.Replace(",", ".");
+            value = (100 * Convert.ToDecimal(value, CultureInfo.InvariantCulture)).ToString("0.##", CultureInfo.InvariantCulture);
 
             HttpWebResponse httpResponse = null;
 
@@ -127,7 +125,7 @@ namespace ComWriter
             {
                 string dataString = "";
 
-                string json = JsonConvert.SerializeObject(new CreateOrderQrRq { rq_uid = RqUID, rq_tm = rqTM, member_id = "000001", order_number = "123456677712", order_create_date = rqTM, id_qr = "20306", order_sum = value, currency = "643", description = "Sample_Shop" });
+                string json = JsonConvert.SerializeObject(new CreateOrderQrRq { rq_uid = RqUID, rq_tm = rqTM, member_id = "000001", order_number = DateTime.Now.Ticks.ToString(), order_create_date = rqTM, id_qr = "20306", order_sum = value, currency = "643", description = "Sample_Shop" });
                 dataString = json;
 
                 streamWriter.Write(dataString);
@@ -162,11 +160,11 @@ namespace ComWriter
             var token = oauth(clientId, clientSecret);
             httpRequest.Headers.Add("Authorization", "Bearer " + token);
             httpRequest.Headers.Add("RqUID", RqUID);
-            httpRequest.ContentType = "application/x-www-form-urlencoded";
+            httpRequest.ContentType = "application/json";
             httpRequest.Accept = "application/json";
             httpRequest.Method = "POST";
 
-            var rqTM = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            var rqTM = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
             HttpWebResponse httpResponse = null;
 

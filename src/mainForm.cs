@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
@@ -64,7 +65,7 @@ namespace ComWriter
             {
                 // Each answer is the code and its id joined by spaces, or "" when the bank refused.
                 string reply;
-                string kopecks = (Convert.ToDouble(amount.Replace(".", ",")) * 100).ToString();
+                string kopecks = (Convert.ToDecimal(amount.Replace(",", "."), CultureInfo.InvariantCulture) * 100).ToString("0.##", CultureInfo.InvariantCulture);
                 switch (bank)
                 {
                     case "Тинькофф": reply = TinkoffQr(kopecks); break;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
@@ -155,7 +156,17 @@ namespace ComWriter.Tests
         [InlineData("Русский Стандарт")]
         public void QrLandsInTheTableAndOnTheDisplay(string bank)
         {
-            Click("buttonQR", bank, "150.50");
+            // Under a culture whose decimal separator is a dot the amount must still be 15050 kopecks.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                Assert.DoesNotContain(Click("buttonQR", bank, "150.50"), message => message.StartsWith("Basic "));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
 
             DataRow row = LastRow();
             Assert.Equal(new object[] { "1", "150.50", "NEW", bank }, new[] { row[0], row[3], row[4], row[5] });
@@ -171,7 +182,7 @@ namespace ComWriter.Tests
             });
             string payload = Encoding.UTF8.GetString(Stands.Received.Take(Stands.Received.Count - 2).ToArray());
             Assert.Contains(row[2].ToString(), payload);
-            Assert.Contains("sum=15050", payload);
+            Assert.Contains("sum=15050&", payload);
         }
 
         [Fact]
@@ -236,6 +247,8 @@ namespace ComWriter.Tests
         public void SberStatusReplyReachesTheUser()
         {
             Click("buttonQR", "Сбербанк", "5");
+            Click("buttonQR", "Сбербанк", "7");
+            Assert.Equal(2, form.dtTransaction.Rows.Count);
             string orderId = LastRow()[2].ToString();
             Pay(orderId);
 

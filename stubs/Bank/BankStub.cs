@@ -21,6 +21,7 @@ namespace BankStub
 
         static readonly Dictionary<string, Payment> payments = new Dictionary<string, Payment>();
         static readonly HashSet<string> sberTokens = new HashSet<string>();
+        static readonly HashSet<string> sberOrderNumbers = new HashSet<string>();
         static string tinkoffPassword;
         const string Eis = "/eis-app/eis-rs/businessPaymentService/";
 
@@ -49,8 +50,10 @@ namespace BankStub
                         string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                         lock (payments)
                             reply = Answer(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath,
-                                body.StartsWith("{") ? JObject.Parse(body) : new JObject(), context.Request.Headers["Authorization"]);
+                                context.Request.ContentType == "application/x-www-form-urlencoded" ? Form(body) : body.StartsWith("{") ? JObject.Parse(body) : new JObject(),
+                                context.Request.Headers["Authorization"]);
                     }
+                    catch (ArgumentException e) { code = 400; reply = new { error = e.Message }; }
                     catch (UnauthorizedAccessException) { code = 401; reply = new { message = "unknown token" }; }
                     catch (Exception e) { code = 404; reply = new { message = e.Message }; }
                     byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply));
@@ -91,10 +94,14 @@ namespace BankStub
                     string qrcId = Issue(amount, "NOT_STARTED", "ACCEPTED");
                     return new { qrcId, payload = Payload(qrcId) };
                 case "POST /prod/tokens/v2/oauth":
+                    if ((string)body["grant_type"] != "client_credentials")
+                        throw new ArgumentException("unsupported_grant_type");
                     string token = Guid.NewGuid().ToString("N");
                     sberTokens.Add(token);
                     return new { access_token = token, token_type = "Bearer", expires_in = 60, scope = (string)body["scope"] };
                 case "POST /qr/order.create":
+                    if (!sberOrderNumbers.Add((string)body["order_number"] ?? ""))
+                        return new { Success = false, code = "ERROR", message = "Номер заказа уже использован" };
                     string orderId = Issue(amount, "CREATED", "PAID");
                     return new { Success = true, Data = new { order_form_url = Payload(orderId), order_id = orderId } };
                 case "POST /qr/order.status":
@@ -112,6 +119,15 @@ namespace BankStub
             if (route.StartsWith("POST /pay/"))
                 return new { paid = payments[path[2]].IsPaid = true };
             throw new Exception("no such call: " + route);
+        }
+
+        // A form-urlencoded body, as Sber's token endpoint reads it.
+        static JObject Form(string body)
+        {
+            JObject form = new JObject();
+            foreach (string[] pair in body.Split('&').Select(p => p.Split('=')).Where(p => p.Length == 2))
+                form[Uri.UnescapeDataString(pair[0])] = Uri.UnescapeDataString(pair[1].Replace('+', ' '));
+            return form;
         }
 
         static string Issue(string amount, string unpaid, string paid)
