@@ -11,8 +11,6 @@ namespace ComWriter
 {
     public class RusStandart
     {
-        static HttpWebRequest httpWebRequest;
-
         private static string GetSourceId()
         {
             Random rnd = new Random();
@@ -26,11 +24,11 @@ namespace ComWriter
             return number;
         }
 
-        public static string getQrCode(string sberLogin, string value, string sberMerchantId, string sberAccount)
+        public static string getQrCode(string login, string value, string merchantId, string account)
         {
-            string certLogin = Path.GetDirectoryName(Application.ExecutablePath) + @"\" + "rusCert.pfx";
+            string certPath = Path.GetDirectoryName(Application.ExecutablePath) + @"\" + "rusCert.pfx";
 
-            X509Certificate2 certificate = new X509Certificate2(certLogin, ConfigurationManager.AppSettings["rusCertPassword"]);
+            X509Certificate2 certificate = new X509Certificate2(certPath, ConfigurationManager.AppSettings["rusCertPassword"]);
 
             System.Net.ServicePointManager.Expect100Continue = true;
             System.Net.ServicePointManager.ServerCertificateValidationCallback =
@@ -53,7 +51,7 @@ namespace ComWriter
 
             httpWebRequest.Method = "POST";
 
-            httpWebRequest.Headers.Add("x-User-login", sberLogin);
+            httpWebRequest.Headers.Add("x-User-login", login);
 
             httpWebRequest.Host = new Uri(ConfigurationManager.AppSettings["rusUrl"]).Authority;
 
@@ -67,8 +65,8 @@ namespace ComWriter
                 {
                     sourceId = RusStandart.GetSourceId(),
                     terminalId = "111111111111",
-                    merchantId = sberMerchantId,
-                    account = sberAccount,
+                    merchantId = merchantId,
+                    account = account,
                     templateVersion = "01",
                     qrcType = "02",
                     qrcExpire = "3",
@@ -92,11 +90,11 @@ namespace ComWriter
             }
         }
 
-        public static string getQrdStatus(string sberLogin, string operationid, string qrcid, string sourceid)
+        public static string getQrdStatus(string login, string operationid, string qrcid, string sourceid)
         {
             
-            string certLogin = Path.GetDirectoryName(Application.ExecutablePath) + @"\" + "rusCert.pfx";
-            X509Certificate2 certificate = new X509Certificate2(certLogin, ConfigurationManager.AppSettings["rusCertPassword"]);
+            string certPath = Path.GetDirectoryName(Application.ExecutablePath) + @"\" + "rusCert.pfx";
+            X509Certificate2 certificate = new X509Certificate2(certPath, ConfigurationManager.AppSettings["rusCertPassword"]);
             System.Net.ServicePointManager.Expect100Continue = true;
             System.Net.ServicePointManager.ServerCertificateValidationCallback =
                     new System.Net.Security.RemoteCertificateValidationCallback(
@@ -110,7 +108,7 @@ namespace ComWriter
             httpWebRequest.ClientCertificates.Add(certificate);
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.Method = "POST";
-            httpWebRequest.Headers.Add("x-User-login", sberLogin);
+            httpWebRequest.Headers.Add("x-User-login", login);
             httpWebRequest.Host = new Uri(ConfigurationManager.AppSettings["rusUrl"]).Authority;
 
             using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
