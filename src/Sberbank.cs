@@ -48,7 +48,7 @@ namespace ComWriter
         public static string oauth(string clientId, string clientSecret)
         {
             string path = @"D:\Sber\sbercert.pfx";
-            X509Certificate2 cert1 = new X509Certificate2(path, ConfigurationManager.AppSettings["sberCertPassword"]);
+            X509Certificate2 certificate = new X509Certificate2(path, ConfigurationManager.AppSettings["sberCertPassword"]);
 
             // These ServicePointManager settings are process-wide and apply to every later
             // request, not just this one.
@@ -59,7 +59,7 @@ namespace ComWriter
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             string rqUID = "25Ec70328e2CE4DF39e828E1dF48EFa0";
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["sberOauthUrl"] + "/prod/tokens/v2/oauth");
-            request.ClientCertificates.Add(cert1);
+            request.ClientCertificates.Add(certificate);
 
             string token = "Basic " + getBase64(clientId + ":" + clientSecret);
             request.Headers.Add("Authorization", token);
@@ -70,10 +70,7 @@ namespace ComWriter
 
             using (var streamWriter = new StreamWriter(request.GetRequestStream()))
             {
-                string dataString = "";
-                dataString = "grant_type=client_credentials&scope=" + Uri.EscapeDataString("https://api.sberbank.ru/qr/order.create");
-
-                streamWriter.Write(dataString);
+                streamWriter.Write("grant_type=client_credentials&scope=" + Uri.EscapeDataString("https://api.sberbank.ru/qr/order.create"));
             }
 
             // GetResponse throws WebException for non-success HTTP statuses, so the failure
@@ -106,8 +103,8 @@ namespace ComWriter
         {
             var RqUID = GetRqUID();
             HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["sberUrl"] + "/qr/order.create");
-            var obj2 = oauth(clientId, clientSecret);
-            httpRequest.Headers.Add("Authorization", "Bearer " + obj2);
+            var token = oauth(clientId, clientSecret);
+            httpRequest.Headers.Add("Authorization", "Bearer " + token);
             httpRequest.Headers.Add("RqUID", RqUID);
             httpRequest.ContentType = "application/json";
             httpRequest.Accept = "application/json";
@@ -119,19 +116,14 @@ namespace ComWriter
             value = value.Replace(",", ".");
             value = (100 * Convert.ToDecimal(value, CultureInfo.InvariantCulture)).ToString("0.##", CultureInfo.InvariantCulture);
 
-            HttpWebResponse httpResponse = null;
-
             using (var streamWriter = new StreamWriter(httpRequest.GetRequestStream()))
             {
-                string dataString = "";
-
                 string json = JsonConvert.SerializeObject(new CreateOrderQrRq { rq_uid = RqUID, rq_tm = rqTM, member_id = "000001", order_number = DateTime.Now.Ticks.ToString(), order_create_date = rqTM, id_qr = "20306", order_sum = value, currency = "643", description = "Sample_Shop" });
-                dataString = json;
 
-                streamWriter.Write(dataString);
+                streamWriter.Write(json);
             }
 
-            httpResponse = (HttpWebResponse)httpRequest.GetResponse();
+            HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
 
             using (StreamReader streamReader = new StreamReader(httpResponse.GetResponseStream()))
             {
@@ -166,24 +158,20 @@ namespace ComWriter
 
             var rqTM = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
-            HttpWebResponse httpResponse = null;
-
             using (var streamWriter = new StreamWriter(httpRequest.GetRequestStream()))
             {
-                string dataString = "";
                 string json = JsonConvert.SerializeObject(new OrderStatusRequestQr { rq_uid = RqUID, rq_tm = rqTM, order_id = orderid, tid = "", partner_order_number = "" });
-                dataString = json;
 
-                streamWriter.Write(dataString);
+                streamWriter.Write(json);
             }
 
-            httpResponse = (HttpWebResponse)httpRequest.GetResponse();
+            HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
 
             using (StreamReader streamReader = new StreamReader(httpResponse.GetResponseStream()))
             {
                 var resultString = streamReader.ReadToEnd();
-                dynamic dd = JsonConvert.DeserializeObject(resultString);
-                if (dd.Success == true)
+                dynamic js = JsonConvert.DeserializeObject(resultString);
+                if (js.Success == true)
                 {
                     MessageBox.Show(resultString);
                 }
