@@ -151,7 +151,7 @@ namespace ComWriter
                 {
                     // Row numbering is 1-based: the first grid row goes to sheet row 2 with number
                     // "1".
-                    var index2 = (index - 1).ToString();
+                    var number = (index - 1).ToString();
                     var datetime = dataGridView1.Rows[i].Cells[1].Value.ToString();
                     // The dot is turned into a comma before parsing, so a culture with a comma
                     // decimal separator is expected; for example "12.50" becomes "12,50" and
@@ -161,7 +161,7 @@ namespace ComWriter
                     var transaction = dataGridView1.Rows[i].Cells[2].Value.ToString();
                     var status = dataGridView1.Rows[i].Cells[4].Value.ToString();
                     summ += Convert.ToDouble(sum);
-                    sheet1.Cells[index, "A"] = index2;
+                    sheet1.Cells[index, "A"] = number;
                     // The amount is written as text with two decimals in the current culture.
                     sheet1.Cells[index, "B"] = Convert.ToDouble(sum).ToString("0.00");
                     sheet1.Cells[index, "C"] = datetime;
@@ -192,8 +192,7 @@ namespace ComWriter
                     }
                     index++;
                 }
-                var xslName = saveFileDialogDoc.FileName;
-                sheet1.SaveAs(xslName);
+                sheet1.SaveAs(saveFileDialogDoc.FileName);
                 excelApp.Quit();
 
             }
