@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
 using System.Configuration;
-using System.Globalization;
 
 namespace ComWriter
 {
@@ -54,10 +53,6 @@ namespace ComWriter
             httpWebRequest.Headers.Add("x-User-login", login);
 
             httpWebRequest.Host = new Uri(ConfigurationManager.AppSettings["rusUrl"]).Authority;
-
-            value = value.Replace(",", ".");
-
-            value = (Convert.ToDecimal(value, CultureInfo.InvariantCulture) * 100).ToString("0.##", CultureInfo.InvariantCulture);
 
             using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
             {

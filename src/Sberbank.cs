@@ -7,7 +7,6 @@ using System.Net.Security;
 using System;
 using System.Windows.Forms;
 using System.Configuration;
-using System.Globalization;
 
 namespace ComWriter
 {
@@ -97,7 +96,7 @@ namespace ComWriter
         }
 
         /// <summary>
-        /// Creates a QR order. Value is the amount in major currency units, sent in minor units.
+        /// Creates a QR order. Value is the amount in minor currency units (kopecks).
         /// </summary>
         public static string OrderCreateQr(string clientId, string clientSecret, string value)
         {
@@ -112,9 +111,6 @@ namespace ComWriter
 
             // The same timestamp fills both the request time and the order creation date.
             var rqTM = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
-
-            value = value.Replace(",", ".");
-            value = (100 * Convert.ToDecimal(value, CultureInfo.InvariantCulture)).ToString("0.##", CultureInfo.InvariantCulture);
 
             using (var streamWriter = new StreamWriter(httpRequest.GetRequestStream()))
             {

@@ -71,8 +71,8 @@ namespace ComWriter
                     case "Тинькофф": reply = TinkoffQr(kopecks); break;
                     case "Райффайзен": reply = RaifQr(kopecks); break;
                     case "ГазПромБанк": reply = GpbQr(kopecks); break;
-                    case "Сбербанк": reply = Sberbank.OrderCreateQr(Setting("sberClientId"), Setting("sberClientSecret"), amount); break;
-                    default: reply = RusStandart.getQrCode(Setting("rusLogin"), amount, Setting("rusMerchantId"), Setting("rusAccount")); break;
+                    case "Сбербанк": reply = Sberbank.OrderCreateQr(Setting("sberClientId"), Setting("sberClientSecret"), kopecks); break;
+                    default: reply = RusStandart.getQrCode(Setting("rusLogin"), kopecks, Setting("rusMerchantId"), Setting("rusAccount")); break;
                 }
                 if (reply == "")
                 {
